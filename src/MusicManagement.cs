@@ -27,8 +27,8 @@ public class MusicManagement : MonoBehaviour
     {
         audioS.clip = clips[Random.Range(0, clips.Length)];
         audioS.Play();
-        // Calls PlayNextSong by name once the chosen clip's length has passed.
-        Invoke("PlayNextSong", audioS.clip.length);
+        // Plays another random clip once the chosen clip's length has passed.
+        Invoke("PlayRandomClip", audioS.clip.length);
     }
 
    public void StopMusic()

@@ -49,7 +49,6 @@ public static class Game
         return Command("wait 0");
     }
 
-    // A scene loaded at a frame's end gets a frame of its own.
     public static string Command(string line)
     {
         var words = line.Split(' ', 3);

@@ -35,7 +35,7 @@ public class Generator : MonoBehaviour
             int rand = Random.Range(0, 3);
             while (rand == last)
             {
-                rand = Random.Range(0, 2);
+                rand = Random.Range(0, 3);
             }
             tempPhase.GetComponent<PhaseObject>().randomShape(rand);
             last = rand;
@@ -48,7 +48,7 @@ public class Generator : MonoBehaviour
             int rand = Random.Range(0, 3);
             while (rand == last)
             {
-                rand = Random.Range(0, 2);
+                rand = Random.Range(0, 3);
             }
             tempPhase.GetComponent<PhaseObject>().randomShape(rand);
             tempPhase.GetComponent<PhaseObject>().randomColor();

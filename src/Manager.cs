@@ -16,6 +16,7 @@ public class Manager : MonoBehaviour
     public TextMeshProUGUI errorLabel;
     public TextMeshProUGUI leaderboardText;
     public TextMeshProUGUI connectDisconnectText;
+    public static string sessionPassword = "";
 
     // Start is called before the first frame update
     void Start()
@@ -25,7 +26,7 @@ public class Manager : MonoBehaviour
             LoadTutorial();
         }
         
-        if (!PlayerPrefs.HasKey("username"))
+        if (!PlayerPrefs.HasKey("username") || sessionPassword == "")
         {
             askConnectPanel.SetActive(true);
             connectDisconnectText.SetText("Connect");
@@ -85,7 +86,7 @@ public class Manager : MonoBehaviour
             if(v == "ok")
             {
                 PlayerPrefs.SetString("username",username.Trim());
-                PlayerPrefs.SetString("password",password.Trim());
+                sessionPassword = password.Trim();
 
                 connectPanel.GetComponent<Animator>().Play("ConnectFadeOut");
                 mainBtn.SetActive(true);
@@ -113,6 +114,10 @@ public class Manager : MonoBehaviour
             {
                 errorLabel.SetText(v);
             }
+        }
+        else
+        {
+            errorLabel.SetText("Connection error");
         }
     }
 

@@ -96,7 +96,8 @@ public class PlayerController : MonoBehaviour
             if (timer > PlayerPrefs.GetFloat("rawtimer"))
             {
                 PlayerPrefs.SetFloat("rawtimer",timer);
-                StartCoroutine(sendBestTime(timerString, generator.level.ToString(), timer.ToString()));
+                if (PlayerPrefs.HasKey("username"))
+                    StartCoroutine(sendBestTime(timerString, generator.level.ToString(), timer.ToString()));
             }
         }
         else
@@ -119,7 +120,7 @@ public class PlayerController : MonoBehaviour
         inputs[4] = "geomUser";
         inputs[5] = PlayerPrefs.GetString("username");
         inputs[6] = "geomPassword";
-        inputs[7] = PlayerPrefs.GetString("password");
+        inputs[7] = Manager.sessionPassword;
         inputs[8] = "geomRawtimer";
         inputs[9] = rawtimer;
 
@@ -141,7 +142,6 @@ public class PlayerController : MonoBehaviour
             {
                 PlayerPrefs.DeleteKey("timerWaiting");
                 PlayerPrefs.DeleteKey("levelWaiting");
-                PlayerPrefs.DeleteKey("rawtimer");
             }
         }
     }

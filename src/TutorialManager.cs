@@ -18,6 +18,7 @@ public class TutorialManager : MonoBehaviour
     {
         if(Input.GetKeyDown(KeyCode.Escape))
         {
+            CancelInvoke();
             TutorialEnd();
             video.Stop();
         }

@@ -92,13 +92,14 @@ public class GameTests
         Server(true);
         Assert.Matches("(?s)Error: Wrong username or password.*ConnectDisconnect: Disconnect.*MainButton\nplayed ConnectPanel ConnectFadeOut",
             Play("type Username alice", "type Password bad", "click Connect", "type Password secret", "click Connect", "wait 0"));
-        Assert.Equal(("secret", "0"), (PlayerPrefs.GetString("password"), PlayerPrefs.GetString("rawtimer")));
+        Assert.Equal((false, "0"), (PlayerPrefs.HasKey("password"), PlayerPrefs.GetString("rawtimer")));
     }
 
     [Fact]
     public void DisconnectForgetsEverything()
     {
         PlayerPrefs.SetString("username", "alice");
+        Manager.sessionPassword = "secret";
         Assert.Matches("(?s)shows: MainButton.*scene Tutorial.*ConnectDisconnect: Connect", Play("click Disconnect", "click Skip"));
     }
 
@@ -110,7 +111,7 @@ public class GameTests
     public void ARefusedBestTimeIsSentAgainAtTheNextStart()
     {
         PlayerPrefs.SetString("username", "alice");
-        PlayerPrefs.SetString("password", "secret");
+        Manager.sessionPassword = "secret";
         Play("click Play");
         Pass(1);
         Run("wait 2");

@@ -7,7 +7,6 @@ using System.Text;
 using System.Web;
 
 new StudioServer(int.Parse(args[0]), args.Skip(1));
-Console.WriteLine("listening on http://127.0.0.1:" + args[0]);
 Thread.Sleep(Timeout.Infinite);
 
 public class StudioServer

@@ -25,7 +25,7 @@ public class UnityWebRequest : IDisposable
             var response = (content == null ? client.GetAsync(target) : client.PostAsync(target, content)).GetAwaiter().GetResult();
             downloadHandler.text = response.Content.ReadAsStringAsync().Result;
             result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-            error = result == Result.Success ? null : "HTTP " + (int)response.StatusCode;
+            error = "HTTP " + (int)response.StatusCode;
         }
         catch (Exception e)
         {

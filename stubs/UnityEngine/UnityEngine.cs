@@ -104,6 +104,7 @@ public class MonoBehaviour : Component
     }
 
     public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Host.time + time));
+    public void CancelInvoke() => Host.invokes.RemoveAll(v => v.target == this);
 }
 
 public class Transform : Component

@@ -128,7 +128,7 @@ public class Manager : MonoBehaviour
     }
     IEnumerator getLeaderboard(string uri)
     {
-        using (UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Get(uri)){
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(uri)){
             yield return webRequest.SendWebRequest();
             string[] pages = uri.Split('/');
             int page = pages.Length - 1;

@@ -79,8 +79,7 @@ public class PlayerController : MonoBehaviour
         manager.showLosePanel();
         //gameover
         disableEveryShape();
-        Generator gene = FindObjectOfType<Generator>();
-        gene.running=false;
+        generator.running=false;
         //exp
         Instantiate(explosionParticle, transform.position, transform.rotation);
         //save user best

@@ -17,9 +17,8 @@ public class MusicManagement : MonoBehaviour
         audioS = GetComponent<AudioSource>();
         if(PlayerPrefs.HasKey("volume"))
         {
-            var value = PlayerPrefs.GetFloat("volume");
             // Setting the slider value may fire its change event, which reapplies the saved level.
-            volumeSlider.value = value;
+            volumeSlider.value = PlayerPrefs.GetFloat("volume");
         }
     }
 

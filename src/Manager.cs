@@ -82,8 +82,8 @@ public class Manager : MonoBehaviour
 
         if(scc.error==false)
         {
-            string v = scc.getResult();
-            if(v == "ok")
+            string answer = scc.getResult();
+            if(answer == "ok")
             {
                 PlayerPrefs.SetString("username",username.Trim());
                 sessionPassword = password.Trim();
@@ -100,10 +100,10 @@ public class Manager : MonoBehaviour
                 StartCoroutine(scc2.postRequest(inputs2));
                 yield return new WaitUntil(scc2.WaitTaskFinish);
 
-                string v2 = scc2.getResult();
+                string bestTimer = scc2.getResult();
                 float rawtimer= 0f;
-                if(v2!="")
-                    rawtimer = float.Parse(v2);
+                if(bestTimer!="")
+                    rawtimer = float.Parse(bestTimer);
                 PlayerPrefs.SetFloat("rawtimer",rawtimer);
 
                     
@@ -112,7 +112,7 @@ public class Manager : MonoBehaviour
             }
             else
             {
-                errorLabel.SetText(v);
+                errorLabel.SetText(answer);
             }
         }
         else
